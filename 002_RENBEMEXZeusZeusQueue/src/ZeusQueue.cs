@@ -1,0 +1,320 @@
+using System;
+using System.IO;
+using System.Threading;
+using System.Collections;
+namespace RENBEMEX.Zeus.ZeusQueue
+{
+    /// <summary>
+    /// Queue behaviour flag: MANUAL_DEQUEUE leaves items for the caller to Dequeue, AUTO_DEQUEUE
+    /// starts a worker that passes each item to DataDequeueHandlerDelegateFunction.
+    /// </summary>
+    public enum ZEBUS_QUEUE_TYPE
+    {
+        MANUAL_DEQUEUE = 0,
+        AUTO_DEQUEUE = 1
+    }
+    public class ZeusQueue : Queue
+    {
+        #region  constructor & destructor
+        /// <summary>
+        /// Process-wide registry keyed by the trimmed queue name; a second CreateQueue with the
+        /// same name returns the existing queue and ignores the new settings.
+        /// </summary>
+        public static Hashtable htQueues = new Hashtable();
+        #region >>> private members---
+        private string strZeusQueueLogs = string.Empty;
+        public event EnqueueEvent enqueueEvent;
+        private string m_priv_strQueueName;
+        private ZEBUS_QUEUE_TYPE m_priv_eZebusQueueType;
+        private System.Threading.ManualResetEvent m_DataQueueHandlerEvent;
+        public DataDequeueHandlerDelegate DataDequeueHandlerDelegateFunction;
+        private bool m_bRunQueueThread;
+        private System.Threading.Thread m_priv_hDataQueueHandlerThrd;
+        private static string StatusLogpath = string.Empty;
+        #endregion<<<<<<<<<< private members---
+        #region >>> public CreateQueue --
+        public static ZeusQueue CreateQueue(string QueueName, bool isSynchronized, ZEBUS_QUEUE_TYPE ZebusQueueType, bool IsBackGroundThread)
+        {
+            string strQName = QueueName.Trim();
+            ZeusQueue zMQueue;
+            if (string.IsNullOrEmpty(strQName))
+                return null;
+            if (htQueues.Contains(strQName)) // if the queue exists, then return the same
+                return (ZeusQueue)htQueues[strQName];
+            zMQueue = new ZeusQueue(); //create a new queue and intialize the parameter
+            if (isSynchronized)
+            {
+                // When synchronized, the wrapper is what gets registered and returned, so its own
+                // event and worker fields are the ones set up below, not those of the inner queue.
+                zMQueue = ZeusQueue.Synchronized(zMQueue);
+            }
+            htQueues.Add(strQName, zMQueue);
+            zMQueue.m_priv_strQueueName = strQName;
+            zMQueue.m_priv_eZebusQueueType = ZebusQueueType;
+            if (ZEBUS_QUEUE_TYPE.AUTO_DEQUEUE == ZebusQueueType)
+            {
+                zMQueue.m_DataQueueHandlerEvent = new ManualResetEvent(false);
+                // Each Enqueue raises this event, which signals the worker; without the
+                // subscription the worker would wait forever.
+                zMQueue.enqueueEvent += new EnqueueEvent(zMQueue.DataQueue_enqueueEvent);
+                zMQueue.m_priv_hDataQueueHandlerThrd = new Thread(new ThreadStart(zMQueue.DataQueueHandlerThreadFunction));
+                // The thread name uses the untrimmed QueueName, while the registry key uses the
+                // trimmed one.
+                zMQueue.m_priv_hDataQueueHandlerThrd.Name = QueueName + "Thread";
+                zMQueue.m_priv_hDataQueueHandlerThrd.IsBackground = IsBackGroundThread;
+                // DataDequeueHandlerDelegateFunction is not set here, so the first dequeued item
+                // throws and is only logged unless the caller assigns it right after creation.
+                zMQueue.StartDataQueueHandlerThread();
+            }
+            return zMQueue;
+        }
+        #endregion public CreateQueue <<
+        /// <summary>
+        /// to overload CreateQueue for backwardcompatibility
+        /// </summary>
+        public static ZeusQueue CreateQueue(string QueueName, bool isSynchronized, ZEBUS_QUEUE_TYPE ZebusQueueType)
+        {
+            string strQName = QueueName.Trim();
+            ZeusQueue zMQueue;
+            if (string.IsNullOrEmpty(strQName))
+                return null;
+            if (htQueues.Contains(strQName)) // if the queue exists, then return the same
+                return (ZeusQueue)htQueues[strQName];
+            zMQueue = new ZeusQueue(); //create a new queue and intialize the parameter
+            if (isSynchronized)
+            {
+                zMQueue = ZeusQueue.Synchronized(zMQueue);
+            }
+            htQueues.Add(strQName, zMQueue);
+            zMQueue.m_priv_strQueueName = strQName;
+            zMQueue.m_priv_eZebusQueueType = ZebusQueueType;
+            if (ZEBUS_QUEUE_TYPE.AUTO_DEQUEUE == ZebusQueueType)
+            {
+                zMQueue.m_DataQueueHandlerEvent = new ManualResetEvent(false);
+                zMQueue.enqueueEvent += new EnqueueEvent(zMQueue.DataQueue_enqueueEvent);
+                zMQueue.m_priv_hDataQueueHandlerThrd = new Thread(new ThreadStart(zMQueue.DataQueueHandlerThreadFunction));
+                zMQueue.m_priv_hDataQueueHandlerThrd.Name = QueueName + "Thread";
+                zMQueue.StartDataQueueHandlerThread();
+            }
+            return zMQueue;
+        }
+        //thread function that can be used for the case of autodequeue
+        public void DataQueueHandlerThreadFunction()
+        {
+            Thread CurThrd = Thread.CurrentThread;
+
+            object DQData = null;
+
+            try
+            {
+                while (m_bRunQueueThread)
+                {
+                    m_DataQueueHandlerEvent.WaitOne();
+                    // Drains every item present before blocking again; m_bRunQueueThread is
+                    // checked per item so Close stops the loop between items.
+                    while (m_bRunQueueThread && Count > 0)
+                    {
+                        try
+                        {
+                            DQData = this.Dequeue();
+                            DataDequeueHandlerDelegateFunction(DQData);
+                        }
+                        catch (Exception ex)
+                        {
+                            // A handler failure is appended to the log and the loop carries on
+                            // with the next item; the item that failed is not re-queued.
+                            File.AppendAllText(StatusLogpath + "\\ZeusQueue_" + System.Diagnostics.Process.GetCurrentProcess().ProcessName + ".txt", "\n" + ex.GetBaseException().ToString());
+                        }
+                    }
+                    // Reset comes after draining, so an item enqueued between the last Count check
+                    // and this Reset stays in the queue until the next Enqueue signals again.
+                    m_DataQueueHandlerEvent.Reset();
+                }
+            }
+            catch { }
+        }
+        //default Constructor
+        public ZeusQueue()
+        {
+            m_priv_strQueueName = "";
+            m_priv_eZebusQueueType = ZEBUS_QUEUE_TYPE.MANUAL_DEQUEUE;
+        }
+        static ZeusQueue()
+        {
+            // The log folder is fixed once per process, so the dated folder name keeps the startup
+            // day, for example "05Mar2024Logs", even after midnight.
+            StatusLogpath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
+            if (!Directory.Exists(StatusLogpath))
+            {
+                StatusLogpath = System.Environment.GetEnvironmentVariable("HOMEPATH") + "\\My Documents";
+            }
+            // If neither subfolder exists, logs go straight into the documents folder; the dated
+            // folder itself is never created here, so AppendAllText can fail inside the catch and
+            // end the worker through the outer catch.
+            if (Directory.Exists(StatusLogpath + "//ZTP"))
+                StatusLogpath = StatusLogpath + "//ZTP//" + DateTime.Now.ToString("ddMMMyyyy") + "Logs";
+            else if (Directory.Exists(StatusLogpath + "//Zest"))
+                StatusLogpath = StatusLogpath + "//Zest//" + DateTime.Now.ToString("ddMMMyyyy") + "Logs";
+        }
+        ~ZeusQueue()
+        {
+            // Stops the worker when the object is finalized; an AUTO_DEQUEUE queue stays
+            // referenced by its running thread and by htQueues, so Close has to be called
+            // explicitly.
+            Close();
+        }
+        #endregion-------------constructor & destructor
+        #region >>>>--private helper functions
+        private void StartDataQueueHandlerThread()
+        {
+            if (ZEBUS_QUEUE_TYPE.AUTO_DEQUEUE == m_priv_eZebusQueueType)
+            {
+                m_bRunQueueThread = true;
+                // A Thread can be started only once, so calling Open after Close throws.
+                m_priv_hDataQueueHandlerThrd.Start();
+            }
+        }
+        private void StopDataQueueHandlerThread()
+        {
+            if (ZEBUS_QUEUE_TYPE.AUTO_DEQUEUE == m_priv_eZebusQueueType)
+            {
+                m_bRunQueueThread = false;
+                if (null != m_DataQueueHandlerEvent) m_DataQueueHandlerEvent.Set();
+                // Waits at most 100 ms; a handler still running may keep going after Close
+                // returns.
+                if (null != m_priv_hDataQueueHandlerThrd) m_priv_hDataQueueHandlerThrd.Join(100);
+            }
+        }
+        private void DataQueue_enqueueEvent()
+        {
+            m_DataQueueHandlerEvent.Set();
+        }
+        #endregion-------------<<<<--private helper functions
+        #region >>>>--publicfunctions
+        /// <summary>
+        /// Only removes the registry entry and always returns 0; the worker keeps running, so call
+        /// Close first.
+        /// </summary>
+        public static int RemoveQueue(string QueueName)
+        {
+            if (htQueues.Contains(QueueName))
+            {
+                htQueues.Remove(QueueName);
+            }
+            return 0;
+        }
+        public static ZeusQueue GetQueueObject(string QueueName)
+        {
+            // Throws NullReferenceException for a null name, as CreateQueue does.
+            string strQName = QueueName.Trim();
+            if (htQueues.Contains(strQName))
+            {
+                return (ZeusQueue)htQueues[strQName];
+            }
+            else return null;
+        }
+        public void Open()
+        {
+            StartDataQueueHandlerThread();
+        }
+        public void Close()
+        {
+            StopDataQueueHandlerThread();
+        }
+        public override void Enqueue(object o)
+        {
+            base.Enqueue(o);
+            if (null != enqueueEvent)
+                enqueueEvent();
+        }
+        #endregion-------------<<<<--publicfunctions
+        public static ZeusQueue Synchronized(ZeusQueue ZMQueue)
+        {
+            if (ZMQueue == null)
+                throw new ArgumentNullException("ZMQueue");
+
+            return new SynchronizedZIMQueue(ZMQueue);
+        }
+        /// <summary>
+        /// Locks on the inner queue's SyncRoot and forwards each call; Enqueue raises the wrapper's
+        /// event inside the lock, so the worker signal is sent while the lock is held.
+        /// </summary>
+        private class SynchronizedZIMQueue : ZeusQueue
+        {
+            private ZeusQueue _q;
+            private object root;
+
+            internal SynchronizedZIMQueue(ZeusQueue q)
+            {
+                _q = q;
+                root = _q.SyncRoot;
+            }
+
+            public override bool IsSynchronized
+            {
+                get { return true; }
+            }
+            public override object SyncRoot
+            {
+                get { return root; }
+            }
+            public override int Count
+            {
+                get { lock (root) { return _q.Count; } }
+            }
+
+            public override void Clear()
+            {
+                lock (root) { _q.Clear(); }
+            }
+            public override object Clone()
+            {
+                lock (root) { return new SynchronizedZIMQueue((ZeusQueue)_q.Clone()); }
+            }
+            public override bool Contains(object obj)
+            {
+                lock (root) { return _q.Contains(obj); }
+            }
+            public override void CopyTo(Array array, int arrayIndex)
+            {
+                lock (root) { _q.CopyTo(array, arrayIndex); }
+            }
+            public override void Enqueue(object value)
+            {
+                lock (root)
+                {
+                    _q.Enqueue(value);
+                    if (null != enqueueEvent)
+                        enqueueEvent();
+                }
+            }
+            public override object Dequeue()
+            {
+                // Dequeue on an empty queue returns null instead of throwing, so a null result can
+                // mean empty or a null item.
+                lock (root) { try { return _q.Dequeue(); } catch (Exception ex) { Console.WriteLine(ex.ToString()); } }
+                return null;
+            }
+            public override System.Collections.IEnumerator GetEnumerator()
+            {
+                // The enumerator is returned after the lock is released, so enumeration itself is
+                // not protected.
+                lock (root) { return _q.GetEnumerator(); }
+            }
+            public override object Peek()
+            {
+                lock (root) { return _q.Peek(); }
+            }
+            public override object[] ToArray()
+            {
+                lock (root) { return _q.ToArray(); }
+            }
+            public override void TrimToSize()
+            {
+                lock (root) { _q.TrimToSize(); }
+            }
+        }
+        public delegate void DataDequeueHandlerDelegate(object obj);
+        public delegate void EnqueueEvent();
+    }
+}
