@@ -117,6 +117,9 @@ namespace RENBEMEX.Zeus.Collections
                 {
                     // Block until we have something to do...
                     m_DataQueueHandlerEvent.WaitOne();
+                    // Reset before draining, so an item enqueued while the inner loop runs signals
+                    // the event again and is not left waiting for a later Enqueue.
+                    m_DataQueueHandlerEvent.Reset();
 
                     // Process all data in ay array queue
                     while (m_bRunQueueThread && (Count > 0))
@@ -136,9 +139,6 @@ namespace RENBEMEX.Zeus.Collections
                             Console.WriteLine(ZeusThread.Name + " Exception: " + exp);
                         }
                     }
-                    // Manual reset event: it stays signalled until this reset, so the outer
-                    // WaitOne blocks again only after the inner loop has drained the queue.
-                    m_DataQueueHandlerEvent.Reset();
                 }
             }
             catch (Exception exp)
@@ -236,8 +236,9 @@ namespace RENBEMEX.Zeus.Collections
         /// <param name="QueueName">string</param>
         public static void RemoveQueue(string QueueName)
         {
-            // Looks the name up exactly as given, without trimming, while CreateQueue stored the
-            // trimmed name. The queue's handler thread is not stopped here.
+            // Trimmed to match the keys CreateQueue stored. The queue's handler thread is not
+            // stopped here.
+            QueueName = QueueName.Trim();
             if (htQueues.Contains(QueueName))
                 htQueues.Remove(QueueName);
         }

@@ -110,6 +110,9 @@ namespace RENBEMEX.Zeus.ZeusQueue
                 while (m_bRunQueueThread)
                 {
                     m_DataQueueHandlerEvent.WaitOne();
+                    // Reset before draining, so an item enqueued while the inner loop runs signals
+                    // the event again and is not left waiting for a later Enqueue.
+                    m_DataQueueHandlerEvent.Reset();
                     // Drains every item present before blocking again; m_bRunQueueThread is
                     // checked per item so Close stops the loop between items.
                     while (m_bRunQueueThread && Count > 0)
@@ -123,12 +126,10 @@ namespace RENBEMEX.Zeus.ZeusQueue
                         {
                             // A handler failure is appended to the log and the loop carries on
                             // with the next item; the item that failed is not re-queued.
-                            File.AppendAllText(StatusLogpath + "\\ZeusQueue_" + System.Diagnostics.Process.GetCurrentProcess().ProcessName + ".txt", "\n" + ex.GetBaseException().ToString());
+                            Directory.CreateDirectory(StatusLogpath);
+                            File.AppendAllText(Path.Combine(StatusLogpath, "ZeusQueue_" + System.Diagnostics.Process.GetCurrentProcess().ProcessName + ".txt"), "\n" + ex.GetBaseException().ToString());
                         }
                     }
-                    // Reset comes after draining, so an item enqueued between the last Count check
-                    // and this Reset stays in the queue until the next Enqueue signals again.
-                    m_DataQueueHandlerEvent.Reset();
                 }
             }
             catch { }
@@ -146,11 +147,10 @@ namespace RENBEMEX.Zeus.ZeusQueue
             StatusLogpath = System.Environment.GetFolderPath(System.Environment.SpecialFolder.Personal);
             if (!Directory.Exists(StatusLogpath))
             {
-                StatusLogpath = System.Environment.GetEnvironmentVariable("HOMEPATH") + "\\My Documents";
+                StatusLogpath = Path.Combine(System.Environment.GetEnvironmentVariable("HOMEPATH") ?? "", "My Documents");
             }
-            // If neither subfolder exists, logs go straight into the documents folder; the dated
-            // folder itself is never created here, so AppendAllText can fail inside the catch and
-            // end the worker through the outer catch.
+            // If neither subfolder exists, logs go straight into the documents folder; the chosen
+            // folder is created by the worker before it appends to the log.
             if (Directory.Exists(StatusLogpath + "//ZTP"))
                 StatusLogpath = StatusLogpath + "//ZTP//" + DateTime.Now.ToString("ddMMMyyyy") + "Logs";
             else if (Directory.Exists(StatusLogpath + "//Zest"))
@@ -197,6 +197,7 @@ namespace RENBEMEX.Zeus.ZeusQueue
         /// </summary>
         public static int RemoveQueue(string QueueName)
         {
+            QueueName = QueueName.Trim();
             if (htQueues.Contains(QueueName))
             {
                 htQueues.Remove(QueueName);
