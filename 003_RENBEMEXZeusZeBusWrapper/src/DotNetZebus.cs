@@ -14,9 +14,8 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
 
         public void DequeuedData(object obj)
         {
-            // The argument must be a ReceivedDataAndHandle, or the cast throws
-            // InvalidCastException. The shape of the method suggests it is handed to ZeusQueue as
-            // its dequeue callback, so anything else enqueued would fail here.
+            // Connect hands this method to the QUEUED path's ZeusQueue as its dequeue callback; the
+            // argument must be a ReceivedDataAndHandle, or the cast throws InvalidCastException.
             ReceivedDataAndHandle _obj = (ReceivedDataAndHandle)obj;
             ReceiveAndForwardData(_obj.m_ByteData, _obj.m_handle);
         }
@@ -61,9 +60,9 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
                             {
                                 string FileLocation = GetLogFileName();
                                 // Example: name "Feed" on 5 March 2024 gives
-                                // "<dir>\Feed_2024_03_5.log". The day has no leading zero because
+                                // "<dir>/Feed_2024_03_5.log". The day has no leading zero because
                                 // the format is "d", not "dd".
-                                String LogFilePath = string.Format("{0}\\{1}_{2}.log", FileLocation, m_priv_strDotNetZebusName, DateTime.Now.ToString("yyyy_MM_d"));
+                                String LogFilePath = Path.Combine(FileLocation, string.Format("{0}_{1}.log", m_priv_strDotNetZebusName, DateTime.Now.ToString("yyyy_MM_d")));
                                 // StreamWriter overwrites an existing file. Reconnecting on the
                                 // same day therefore truncates that day's log.
                                 m_priv_oLogWriter = new StreamWriter(LogFilePath);
@@ -97,6 +96,7 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
             m_priv_bLoggerOn = false;
             m_priv_strDotNetZebusName = strDotNetZebusName;
             m_priv_strQueueName = strQueueName;
+            m_priv_eZebusConnectorType = eZebusConnectorType;
             m_priv_oASCIIEncoder = new ASCIIEncoding();
         }
 
@@ -115,14 +115,14 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
             Exception ex;
             // A "ZEST" folder under Documents is used first, then an existing "ZTP" folder. "ZEST"
             // is created only when neither exists.
-            if (Directory.Exists(strLogPathDir + "\\ZEST") == false)
+            if (Directory.Exists(Path.Combine(strLogPathDir, "ZEST")) == false)
             {
-                if (Directory.Exists(strLogPathDir + "\\ZTP") == false)
+                if (Directory.Exists(Path.Combine(strLogPathDir, "ZTP")) == false)
                 {
                     try
                     {
-                        dirZEST = Directory.CreateDirectory(strLogPathDir + "\\ZEST");
-                        strLogPathDir = strLogPathDir + "\\ZEST";
+                        dirZEST = Directory.CreateDirectory(Path.Combine(strLogPathDir, "ZEST"));
+                        strLogPathDir = Path.Combine(strLogPathDir, "ZEST");
                     }
                     catch (Exception _ex)
                     {
@@ -132,21 +132,21 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
                 }
                 else
                 {
-                    strLogPathDir = strLogPathDir + "\\ZTP";
+                    strLogPathDir = Path.Combine(strLogPathDir, "ZTP");
                 }
             }
             else
             {
-                strLogPathDir = strLogPathDir + "\\ZEST";
+                strLogPathDir = Path.Combine(strLogPathDir, "ZEST");
             }
 
             // strLogPathDir is never empty at this point, because a failed create leaves it as the
             // Documents path. In that case the dated folder is made directly under Documents.
             if ("" != strLogPathDir)
             {
-                // Example: 5 March 2024 gives "...\ZEST\05Mar2024Logs". The month abbreviation
+                // Example: 5 March 2024 gives ".../ZEST/05Mar2024Logs". The month abbreviation
                 // follows the current culture.
-                FileLocation = strLogPathDir + "\\" + DateTime.Now.ToString("ddMMMyyyy") + "Logs";
+                FileLocation = Path.Combine(strLogPathDir, DateTime.Now.ToString("ddMMMyyyy") + "Logs");
                 if (Directory.Exists(FileLocation) == false)
                 {
                     try
@@ -156,8 +156,7 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
                     catch (Exception _ex)
                     {
                         ex = _ex;
-                        // An empty result makes the log path start with "\", which points at the
-                        // root of the current drive.
+                        // An empty result puts the log file in the current folder.
                         FileLocation = "";
                     }
                 }
@@ -205,8 +204,7 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
         void ReceiveAndEnqueueData(Byte[] bytarrMsg, IntPtr handle)
         {
             ReceivedDataAndHandle obj = new ReceivedDataAndHandle(bytarrMsg, handle);
-            // m_DataQueue is never assigned in this class. The QUEUED path depends on it being set
-            // before data arrives.
+            // Connect creates m_DataQueue before the connector that calls this method.
             m_DataQueue.Enqueue(obj);
             LogData("Enqueue Data: " + m_priv_oASCIIEncoder.GetString(bytarrMsg));
         }
@@ -232,7 +230,12 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
             // The connector type decides whether received data goes through the queue or straight
             // to the caller's delegate on the connector's own thread.
             if (ZEBUS_CONNECTOR_TYPE.QUEUED == m_priv_eZebusConnectorType)
+            {
+                // A Connect after Disconnect (which removes the queue by name) gets a live queue again.
+                m_DataQueue = ZeusQueue.CreateQueue(m_priv_strQueueName, true, ZEBUS_QUEUE_TYPE.AUTO_DEQUEUE);
+                m_DataQueue.DataDequeueHandlerDelegateFunction = new ZeusQueue.DataDequeueHandlerDelegate(DequeuedData);
                 oZebusConnector.ZebusDataHandlerDelegateFunction = new ZebusConnector.ZebusDataHandlerDelegate(ReceiveAndEnqueueData);
+            }
             else
                 oZebusConnector.ZebusDataHandlerDelegateFunction = new ZebusConnector.ZebusDataHandlerDelegate(ReceiveAndForwardData);
 
@@ -262,7 +265,12 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
             bool bSuccess = false;
             oZebusConnector = new ZebusConnector();
             if (ZEBUS_CONNECTOR_TYPE.QUEUED == m_priv_eZebusConnectorType)
+            {
+                // A Connect after Disconnect (which removes the queue by name) gets a live queue again.
+                m_DataQueue = ZeusQueue.CreateQueue(m_priv_strQueueName, true, ZEBUS_QUEUE_TYPE.AUTO_DEQUEUE);
+                m_DataQueue.DataDequeueHandlerDelegateFunction = new ZeusQueue.DataDequeueHandlerDelegate(DequeuedData);
                 oZebusConnector.ZebusDataHandlerDelegateFunction = new ZebusConnector.ZebusDataHandlerDelegate(ReceiveAndEnqueueData);
+            }
             else
                 oZebusConnector.ZebusDataHandlerDelegateFunction = new ZebusConnector.ZebusDataHandlerDelegate(ReceiveAndForwardData);
 
