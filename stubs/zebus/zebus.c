@@ -187,7 +187,7 @@ static void *reader(void *arg)
 static void add_connection(zinst *in, int fd)
 {
     zconn *c = calloc(1, sizeof *c);
-    struct sockaddr_in a;
+    struct sockaddr_in a = { 0 };
     socklen_t alen = sizeof a;
     char ip[INET_ADDRSTRLEN] = "";
     pthread_t t;
@@ -298,10 +298,11 @@ void *createZebusInstaceUsingStruct(zconfig cfg, zcallback cb, char *info, int p
     return create(&cfg, cfg.multicast, cb, info);
 }
 
+int PurgeQueue(zinst *in);
+
 int disconnect(zinst *in)
 {
     zconn *c;
-    zmsg *m;
     if (in->listenfd >= 0) {
         shutdown(in->listenfd, SHUT_RDWR);
         pthread_join(in->acceptor, NULL);
@@ -310,8 +311,8 @@ int disconnect(zinst *in)
     pthread_mutex_lock(&in->mu);
     for (c = in->conns; c; c = c->next) shutdown(c->fd, SHUT_RDWR);
     while (in->readers > 0) pthread_cond_wait(&in->cv, &in->mu);
-    while ((m = in->pending)) { in->pending = m->next; free(m->data); free(m); }
     pthread_mutex_unlock(&in->mu);
+    PurgeQueue(in);
     pthread_mutex_destroy(&in->mu);
     pthread_cond_destroy(&in->cv);
     free(in);
