@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Concurrent;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 using Q = RENBEMEX.Zeus.Collections.ZeusQueue;
 using QT = RENBEMEX.Zeus.Collections.ZEBUS_QUEUE_TYPE;
@@ -42,7 +43,12 @@ namespace ZeusTests
             Assert.Equal("x", q.Dequeue());
             Q.RemoveQueue(" " + name + " ");
             Assert.Null(Q.GetQueueObject(name));
-            Assert.Null(Q.CreateQueue(name + "s", true, QT.MANUAL_DEQUEUE).Dequeue());
+            Q sync = Q.CreateQueue(name + "s", true, QT.MANUAL_DEQUEUE);
+            Assert.Null(sync.Dequeue());
+            sync.Enqueue("a");
+            Q clone = (Q)sync.Clone();
+            Assert.True(clone.IsSynchronized);
+            Assert.Equal(new object[] { "a" }, clone.ToArray());
         }
 
         [Fact]
@@ -60,6 +66,20 @@ namespace ZeusTests
             Assert.Equal("3@" + name + "pThread", Take());
             sync.Close();
             plain.Close();
+        }
+
+        [Fact]
+        public void PlainAutoQueueLosesNothingWhileTheWorkerDequeues()
+        {
+            const int N = 200000;
+            long count = 0, sum = 0;
+            Q q = Q.CreateQueue("c" + Guid.NewGuid().ToString("N"), false, QT.AUTO_DEQUEUE);
+            q.DataDequeueHandlerDelegateFunction = o => { Interlocked.Add(ref sum, (int)o); Interlocked.Increment(ref count); };
+            Parallel.For(1, N + 1, i => q.Enqueue(i));
+            SpinWait.SpinUntil(() => Interlocked.Read(ref count) >= N, 10000);
+            q.Close();
+            Assert.Equal(N, Interlocked.Read(ref count));
+            Assert.Equal((long)N * (N + 1) / 2, Interlocked.Read(ref sum));
         }
 
         [Fact]

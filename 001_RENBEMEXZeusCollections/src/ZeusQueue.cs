@@ -46,6 +46,9 @@ namespace RENBEMEX.Zeus.Collections
         /// <param name="isSynchronized">bool</param>
         /// <param name="ZebusQueueType">ZEBUS_QUEUE_TYPE</param>
         /// <returns>Returns a queue</returns>
+        // Synchronized on the class, so two threads creating or removing queues at once do not
+        // write the shared hash table together.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static ZeusQueue CreateQueue(string QueueName, bool isSynchronized, ZEBUS_QUEUE_TYPE ZebusQueueType)
         {
             ZeusQueue objQueue = null;
@@ -128,8 +131,9 @@ namespace RENBEMEX.Zeus.Collections
                         {
                             // On a synchronized queue this returns null instead of throwing when
                             // the queue is empty; on a plain queue an empty queue throws and is
-                            // caught below.
-                            o = Dequeue();
+                            // caught below. The lock is the one Enqueue takes, so a plain queue is
+                            // not changed by a producer and this thread at once.
+                            lock (SyncRoot) o = Dequeue();
                             // If no handler has been assigned, this call throws and the catch
                             // below logs it, so the item already taken from the queue is dropped.
                             DataDequeueHandlerDelegateFunction(o);
@@ -234,13 +238,17 @@ namespace RENBEMEX.Zeus.Collections
         /// This method removes a handle from the Queue hash Table.
         /// </summary>
         /// <param name="QueueName">string</param>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static void RemoveQueue(string QueueName)
         {
-            // Trimmed to match the keys CreateQueue stored. The queue's handler thread is not
-            // stopped here.
+            // Trimmed to match the keys CreateQueue stored. The queue's handler thread is stopped
+            // before its entry is removed.
             QueueName = QueueName.Trim();
             if (htQueues.Contains(QueueName))
+            {
+                ((ZeusQueue)htQueues[QueueName]).Close();
                 htQueues.Remove(QueueName);
+            }
         }
 
         /// <summary>
@@ -279,7 +287,9 @@ namespace RENBEMEX.Zeus.Collections
         /// <param name="o">object</param>
         public override void Enqueue(object o)
         {
-            base.Enqueue(o);
+            // Locked, as the handler thread's Dequeue is, so an AUTO_DEQUEUE queue created without
+            // synchronization is still changed by one thread at a time.
+            lock (SyncRoot) base.Enqueue(o);
 
             // Raised after the item is added, so the woken handler thread sees Count above zero.
             if (_enqueueEvent != null)
@@ -354,7 +364,10 @@ namespace RENBEMEX.Zeus.Collections
                 object o;
                 lock (this.root)
                 {
-                    o = new SynchronizedZIMQueue((ZeusQueue)_q.Clone());
+                    // The base Clone returns a plain Queue, so the copy is built as a ZeusQueue.
+                    ZeusQueue copy = new ZeusQueue();
+                    foreach (object item in _q.ToArray()) copy.Enqueue(item);
+                    o = new SynchronizedZIMQueue(copy);
                 }
                 return o;
             }
