@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Reflection;
 using System.Threading;
+using System.Threading.Tasks;
 using Xunit;
 using Q = RENBEMEX.Zeus.ZeusQueue.ZeusQueue;
 using QT = RENBEMEX.Zeus.ZeusQueue.ZEBUS_QUEUE_TYPE;
@@ -45,7 +46,12 @@ namespace ZeusTests
             Assert.Equal("x", q.Dequeue());
             Q.RemoveQueue(" " + name + " ");
             Assert.Null(Q.GetQueueObject(name));
-            Assert.Null(Q.CreateQueue(name + "s", true, QT.MANUAL_DEQUEUE).Dequeue());
+            Q sync = Q.CreateQueue(name + "s", true, QT.MANUAL_DEQUEUE);
+            Assert.Null(sync.Dequeue());
+            sync.Enqueue("a");
+            Q clone = (Q)sync.Clone();
+            Assert.True(clone.IsSynchronized);
+            Assert.Equal(new object[] { "a" }, clone.ToArray());
         }
 
         [Fact]
@@ -67,14 +73,54 @@ namespace ZeusTests
         }
 
         [Fact]
-        public void CloseStopsTheWorker()
+        public void PlainAutoQueueLosesNothingWhileTheWorkerDequeues()
+        {
+            const int N = 200000;
+            long count = 0, sum = 0;
+            Q q = Q.CreateQueue("z" + Guid.NewGuid().ToString("N"), false, QT.AUTO_DEQUEUE, true);
+            q.DataDequeueHandlerDelegateFunction = o => { Interlocked.Add(ref sum, (int)o); Interlocked.Increment(ref count); };
+            Parallel.For(1, N + 1, i => q.Enqueue(i));
+            SpinWait.SpinUntil(() => Interlocked.Read(ref count) >= N, 10000);
+            q.Close();
+            Assert.Equal(N, Interlocked.Read(ref count));
+            Assert.Equal((long)N * (N + 1) / 2, Interlocked.Read(ref sum));
+        }
+
+        [Fact]
+        public void AFailureLogThatCannotBeWrittenDoesNotStopTheWorker()
+        {
+            FieldInfo logPath = typeof(Q).GetField("StatusLogpath", BindingFlags.NonPublic | BindingFlags.Static);
+            object folder = logPath.GetValue(null);
+            string file = Path.GetTempFileName();
+            logPath.SetValue(null, Path.Combine(file, "logs"));
+            try
+            {
+                Q q = Auto("z" + Guid.NewGuid().ToString("N"), false, true);
+                q.Enqueue("bad");
+                q.Enqueue("good");
+                Assert.Equal(new[] { "bad@True", "good@True" }, new[] { Take(), Take() });
+                q.Close();
+            }
+            finally
+            {
+                logPath.SetValue(null, folder);
+                File.Delete(file);
+            }
+        }
+
+        [Fact]
+        public void CloseStopsTheWorkerAndOpenStartsItAgain()
         {
             Q q = Auto("z" + Guid.NewGuid().ToString("N"), false, true);
             q.Enqueue("1");
             Assert.Equal("1@True", Take());
+            q.Open();
             q.Close();
             q.Enqueue("2");
             Assert.False(got.TryTake(out _, 300));
+            q.Open();
+            Assert.Equal("2@True", Take());
+            q.Close();
         }
     }
 }

@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Threading;
 using System.Collections;
+using System.Runtime.CompilerServices;
 namespace RENBEMEX.Zeus.ZeusQueue
 {
     /// <summary>
@@ -30,9 +31,13 @@ namespace RENBEMEX.Zeus.ZeusQueue
         public DataDequeueHandlerDelegate DataDequeueHandlerDelegateFunction;
         private bool m_bRunQueueThread;
         private System.Threading.Thread m_priv_hDataQueueHandlerThrd;
+        private bool m_priv_bIsBackGroundThread;
         private static string StatusLogpath = string.Empty;
         #endregion<<<<<<<<<< private members---
         #region >>> public CreateQueue --
+        // Synchronized on the class, as the other CreateQueue and RemoveQueue are, so concurrent
+        // callers do not write the shared hash table together.
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static ZeusQueue CreateQueue(string QueueName, bool isSynchronized, ZEBUS_QUEUE_TYPE ZebusQueueType, bool IsBackGroundThread)
         {
             string strQName = QueueName.Trim();
@@ -62,6 +67,7 @@ namespace RENBEMEX.Zeus.ZeusQueue
                 // trimmed one.
                 zMQueue.m_priv_hDataQueueHandlerThrd.Name = QueueName + "Thread";
                 zMQueue.m_priv_hDataQueueHandlerThrd.IsBackground = IsBackGroundThread;
+                zMQueue.m_priv_bIsBackGroundThread = IsBackGroundThread;
                 // DataDequeueHandlerDelegateFunction is not set here, so the first dequeued item
                 // throws and is only logged unless the caller assigns it right after creation.
                 zMQueue.StartDataQueueHandlerThread();
@@ -72,6 +78,7 @@ namespace RENBEMEX.Zeus.ZeusQueue
         /// <summary>
         /// to overload CreateQueue for backwardcompatibility
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static ZeusQueue CreateQueue(string QueueName, bool isSynchronized, ZEBUS_QUEUE_TYPE ZebusQueueType)
         {
             string strQName = QueueName.Trim();
@@ -119,15 +126,22 @@ namespace RENBEMEX.Zeus.ZeusQueue
                     {
                         try
                         {
-                            DQData = this.Dequeue();
+                            // Locked as Enqueue is, so an unsynchronized queue is not changed by a
+                            // producer and this thread at once.
+                            lock (SyncRoot) DQData = this.Dequeue();
                             DataDequeueHandlerDelegateFunction(DQData);
                         }
                         catch (Exception ex)
                         {
                             // A handler failure is appended to the log and the loop carries on
-                            // with the next item; the item that failed is not re-queued.
-                            Directory.CreateDirectory(StatusLogpath);
-                            File.AppendAllText(Path.Combine(StatusLogpath, "ZeusQueue_" + System.Diagnostics.Process.GetCurrentProcess().ProcessName + ".txt"), "\n" + ex.GetBaseException().ToString());
+                            // with the next item; the item that failed is not re-queued. A log
+                            // that cannot be written does not end the worker.
+                            try
+                            {
+                                Directory.CreateDirectory(StatusLogpath);
+                                File.AppendAllText(Path.Combine(StatusLogpath, "ZeusQueue_" + System.Diagnostics.Process.GetCurrentProcess().ProcessName + ".txt"), "\n" + ex.GetBaseException().ToString());
+                            }
+                            catch { }
                         }
                     }
                 }
@@ -167,10 +181,14 @@ namespace RENBEMEX.Zeus.ZeusQueue
         #region >>>>--private helper functions
         private void StartDataQueueHandlerThread()
         {
-            if (ZEBUS_QUEUE_TYPE.AUTO_DEQUEUE == m_priv_eZebusQueueType)
+            // The running flag makes Open on a running queue do nothing.
+            if (ZEBUS_QUEUE_TYPE.AUTO_DEQUEUE == m_priv_eZebusQueueType && !m_bRunQueueThread)
             {
                 m_bRunQueueThread = true;
-                // A Thread can be started only once, so calling Open after Close throws.
+                // A Thread can be started only once, so Open after Close starts a new one of the
+                // same name and kind.
+                if (0 == (m_priv_hDataQueueHandlerThrd.ThreadState & ThreadState.Unstarted))
+                    m_priv_hDataQueueHandlerThrd = new Thread(new ThreadStart(DataQueueHandlerThreadFunction)) { Name = m_priv_hDataQueueHandlerThrd.Name, IsBackground = m_priv_bIsBackGroundThread };
                 m_priv_hDataQueueHandlerThrd.Start();
             }
         }
@@ -192,14 +210,15 @@ namespace RENBEMEX.Zeus.ZeusQueue
         #endregion-------------<<<<--private helper functions
         #region >>>>--publicfunctions
         /// <summary>
-        /// Only removes the registry entry and always returns 0; the worker keeps running, so call
-        /// Close first.
+        /// Closes the queue's worker, removes the registry entry and always returns 0.
         /// </summary>
+        [MethodImpl(MethodImplOptions.Synchronized)]
         public static int RemoveQueue(string QueueName)
         {
             QueueName = QueueName.Trim();
             if (htQueues.Contains(QueueName))
             {
+                ((ZeusQueue)htQueues[QueueName]).Close();
                 htQueues.Remove(QueueName);
             }
             return 0;
@@ -224,7 +243,7 @@ namespace RENBEMEX.Zeus.ZeusQueue
         }
         public override void Enqueue(object o)
         {
-            base.Enqueue(o);
+            lock (SyncRoot) base.Enqueue(o);
             if (null != enqueueEvent)
                 enqueueEvent();
         }
@@ -270,7 +289,13 @@ namespace RENBEMEX.Zeus.ZeusQueue
             }
             public override object Clone()
             {
-                lock (root) { return new SynchronizedZIMQueue((ZeusQueue)_q.Clone()); }
+                lock (root)
+                {
+                    // The base Clone returns a plain Queue, so the copy is built as a ZeusQueue.
+                    ZeusQueue copy = new ZeusQueue();
+                    foreach (object item in _q.ToArray()) copy.Enqueue(item);
+                    return new SynchronizedZIMQueue(copy);
+                }
             }
             public override bool Contains(object obj)
             {
