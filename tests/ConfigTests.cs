@@ -20,7 +20,7 @@ namespace ZeusTests
             Assert.Equal(COMMCHNNEL.TCPCOMM, c.m_eCommChanel);
             Assert.Equal(CONCURRENCY_STRATEGY_TYPE.THREAD_PER_CONNECTION_CONCURRENCY_STRATEGY, c.m_eConcurrencyStrategy);
             Assert.Equal(COMPRESSION_TYPE.cZ_NONE, c.m_eCompressionType);
-            Assert.Equal("localhost", c.m_strSourceAdd);
+            Assert.Equal("239.239.1.2", c.m_strSourceAdd);
             Assert.Equal(3, c.m_iPriority);
             Assert.Equal(-1, c.m_priv_activityLogtype);
             Assert.Equal(COMMTYPE.CLIENT, ZeBus_PInvoke.GetConfigData(ini + ".missing", "SERVER").m_eCommtype);

@@ -126,6 +126,11 @@ namespace ZeusTests
             Assert.True(client.Connect(config));
             client.Write("again", IntPtr.Zero);
             Assert.EndsWith("@" + queueName + "Thread", Take(atServer));
+            // Connecting while connected disconnects the old connector first, freeing its port.
+            Assert.True(server.Connect(ini, "SERVER"));
+            Assert.True(client.Connect(config));
+            client.Write("third", IntPtr.Zero);
+            Assert.StartsWith("third@", Take(atServer));
         }
     }
 }

@@ -63,9 +63,8 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
                                 // "<dir>/Feed_2024_03_5.log". The day has no leading zero because
                                 // the format is "d", not "dd".
                                 String LogFilePath = Path.Combine(FileLocation, string.Format("{0}_{1}.log", m_priv_strDotNetZebusName, DateTime.Now.ToString("yyyy_MM_d")));
-                                // StreamWriter overwrites an existing file. Reconnecting on the
-                                // same day therefore truncates that day's log.
-                                m_priv_oLogWriter = new StreamWriter(LogFilePath);
+                                // Appends, so reconnecting on the same day keeps that day's log.
+                                m_priv_oLogWriter = new StreamWriter(LogFilePath, true);
                             }
                             catch (Exception)
                             {
@@ -101,8 +100,8 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
         }
 
         /// <summary>
-        /// The finalizer runs on the finalizer thread. Disconnect only acts when IsConnected is
-        /// true, so an instance that never connected does nothing here.
+        /// The finalizer runs on the finalizer thread. Disconnect only disconnects when IsConnected
+        /// is true; otherwise it only closes a log file left open.
         /// </summary>
         ~DotNetZebus() { Disconnect(); }
 
@@ -224,8 +223,9 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
                 LoggerOn = false;
             }
 
-            // Each Connect creates a new connector. A previous one is replaced without being
-            // disconnected.
+            // Each Connect creates a new connector. A previous one is disconnected first, so its
+            // native connection is released.
+            if (null != oZebusConnector) oZebusConnector.Disconnect();
             oZebusConnector = new ZebusConnector();
             // The connector type decides whether received data goes through the queue or straight
             // to the caller's delegate on the connector's own thread.
@@ -263,6 +263,7 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
         public bool Connect(tagZMIR_ConfigData otagZMIR_ConfigData, int iPurgeQueue)
         {
             bool bSuccess = false;
+            if (null != oZebusConnector) oZebusConnector.Disconnect();
             oZebusConnector = new ZebusConnector();
             if (ZEBUS_CONNECTOR_TYPE.QUEUED == m_priv_eZebusConnectorType)
             {
@@ -294,22 +295,24 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
                 StopQueueThread();
                 iSuccess = oZebusConnector.Disconnect();
                 ZeusQueue.RemoveQueue(m_priv_strQueueName);
-                try
-                {
-                    if (null != m_priv_oLogWriter)
-                    {
-                        m_priv_oLogWriter.Flush();
-                        m_priv_oLogWriter.Close();
-                        m_priv_oLogWriter = null;
-                    }
-                }
-                catch (Exception)
-                {
-
-                }
                 m_priv_bIsConnected = false;
-                m_priv_bLoggerOn = false;
             }
+            // The log file is closed even when not connected, so one opened for a failed Connect
+            // is released too.
+            try
+            {
+                if (null != m_priv_oLogWriter)
+                {
+                    m_priv_oLogWriter.Flush();
+                    m_priv_oLogWriter.Close();
+                    m_priv_oLogWriter = null;
+                }
+            }
+            catch (Exception)
+            {
+
+            }
+            m_priv_bLoggerOn = false;
             return iSuccess;
         }
         public int closeConnection(IntPtr handle)

@@ -134,10 +134,9 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
             oTagZMIR_ConfigData.m_eImplementationType = (IMPLEMENTATION_TYPE)oINIFile.GetInt16(strSectionName, "IMPL_TYPE", (short)IMPLEMENTATION_TYPE.SYNCH_IMPL);
             oTagZMIR_ConfigData.m_ePipeType = (PIPE_TYPE)oINIFile.GetInt16(strSectionName, "PIPE_TYPE", (short)PIPE_TYPE.SPIPE);
             oTagZMIR_ConfigData.m_iPortNo = oINIFile.GetInt32(strSectionName, "PORT", 0);
-            // Here the server address defaults to the multicast address and the source defaults to
-            // localhost. The parameterless overload swaps these two.
-            oTagZMIR_ConfigData.m_strServerAdd = oINIFile.GetString(strSectionName, "SERVER_ADD", "239.239.1.2");
-            oTagZMIR_ConfigData.m_strSourceAdd = oINIFile.GetString(strSectionName, "SOURCE_ADD", "localhost");
+            // The server and source addresses default as in the parameterless overload.
+            oTagZMIR_ConfigData.m_strServerAdd = oINIFile.GetString(strSectionName, "SERVER_ADD", "localhost");
+            oTagZMIR_ConfigData.m_strSourceAdd = oINIFile.GetString(strSectionName, "SOURCE_ADD", "239.239.1.2");
             oTagZMIR_ConfigData.m_pchMulticastAdd = oINIFile.GetString(strSectionName, "MULTICAST_ADD", "239.239.1.2");
             oTagZMIR_ConfigData.m_eCompressionType = (COMPRESSION_TYPE)oINIFile.GetInt16(strSectionName, "COMPR_TYPE", (short)COMPRESSION_TYPE.cZ_NONE);
             oTagZMIR_ConfigData.m_eFragmentationType = (FRAGMENTATION_TYPE)oINIFile.GetInt16(strSectionName, "FRAGM_TYPE", (short)FRAGMENTATION_TYPE.FRAGMENTATION_NONE);

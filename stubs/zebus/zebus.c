@@ -280,7 +280,7 @@ void *createZebusInstace(const char *file, const char *section, zcallback cb, ch
     cfg.mod = (unsigned)ini_long(file, section, "MOD", 1, INT32_MIN, INT32_MAX);
     cfg.result = (unsigned)ini_long(file, section, "RESULT", 0, INT32_MIN, INT32_MAX);
     cfg.backlog = (unsigned)ini_long(file, section, "NO_OF_CONNECTIONS", 10, INT32_MIN, INT32_MAX);
-    cfg.server = ini_string(file, section, "SERVER_ADD", "239.239.1.2");
+    cfg.server = ini_string(file, section, "SERVER_ADD", "localhost");
     cfg.multicast = ini_string(file, section, "MULTICAST_ADD", "239.239.1.2");
     if (mcSection && ini_find(file, mcSection, "MULTICAST_ADD", mc, sizeof mc)) {
         free(cfg.multicast);
