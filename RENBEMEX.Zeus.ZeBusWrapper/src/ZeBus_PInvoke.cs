@@ -17,7 +17,7 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
         /// </summary>
         public const String m_gstrDllName = "DotNetZebusFE.dll";
         /// <summary>
-        /// This value is not read by any code shown here.
+        /// No code in this library reads this value.
         /// </summary>
         public static string m_gstrINIFileName = "TestZeBus.ini";
 
@@ -153,10 +153,9 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
             oTagZMIR_ConfigData.m_iNoDelaySize = oINIFile.GetInt32(strSectionName, "NO_DELAY_SIZE", 32767);
             oTagZMIR_ConfigData.m_iClientNo = oINIFile.GetInt16(strSectionName, "CLIENT_NO", 0);
             oTagZMIR_ConfigData.m_eMemoryType = (MEMORY_TYPE)oINIFile.GetInt16(strSectionName, "MEMORY_TYPE", (short)MEMORY_TYPE.MEMORY_MAP_FILE);
-            // The numeric defaults 1 and 0 are used here rather than named members.
-            oTagZMIR_ConfigData.m_eReadWriteImplType = (READ_WRITE_IMPL_TYPE)oINIFile.GetInt16(strSectionName, "READ_WRITE_IMPL_TYPE", 1);
-            oTagZMIR_ConfigData.m_eWriteType = (WRITE_TYPE)oINIFile.GetInt16(strSectionName, "WRITE_TYPE", 0); //Default will be 0
-            oTagZMIR_ConfigData.m_eReadType = (READ_TYPE)oINIFile.GetInt16(strSectionName, "READ_TYPE", 0); //Default will be 0
+            oTagZMIR_ConfigData.m_eReadWriteImplType = (READ_WRITE_IMPL_TYPE)oINIFile.GetInt16(strSectionName, "READ_WRITE_IMPL_TYPE", (short)READ_WRITE_IMPL_TYPE.SINGLE_WRITER_SINGLE_READER);
+            oTagZMIR_ConfigData.m_eWriteType = (WRITE_TYPE)oINIFile.GetInt16(strSectionName, "WRITE_TYPE", (short)WRITE_TYPE.WRITE_RECORD); //Default will be 0
+            oTagZMIR_ConfigData.m_eReadType = (READ_TYPE)oINIFile.GetInt16(strSectionName, "READ_TYPE", (short)READ_TYPE.READ_RECORD); //Default will be 0
             oTagZMIR_ConfigData.m_iSequenceNo = oINIFile.GetInt16(strSectionName, "SEQUENCE_NO", 1); //### Dont care we are not using shared memory
             oTagZMIR_ConfigData.m_iPriority = oINIFile.GetInt16(strSectionName, "MSG_PRIORITY", 3);
             oTagZMIR_ConfigData.m_iQueueCommType = (QUEUE_TYPE)oINIFile.GetInt16(strSectionName, "QUEUE_TYPE", (short)QUEUE_TYPE.MSMQ);
@@ -172,11 +171,10 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
             oTagZMIR_ConfigData.m_uiMod = (uint)oINIFile.GetInt32(strSectionName, "MOD", 1); //### DEFAULT WILL BE 1
             oTagZMIR_ConfigData.m_uiResult = (uint)oINIFile.GetInt32(strSectionName, "RESULT", 0);
             oTagZMIR_ConfigData.m_iTCPQueuedImpl = oINIFile.GetInt32(strSectionName, "TCP_CLIENT_QUEUED_IMPL", 0);
-            oTagZMIR_ConfigData.m_iTCPServerBackLog = (uint)oINIFile.GetInt32(strSectionName, "NO_OF_CONNECTIONS", 10); ;
+            oTagZMIR_ConfigData.m_iTCPServerBackLog = (uint)oINIFile.GetInt32(strSectionName, "NO_OF_CONNECTIONS", 10);
             oTagZMIR_ConfigData.m_iACELocalPort = oINIFile.GetInt32(strSectionName, "LOOP_BACK_PORT", 15000);
-            // Unlike the other option states, this one is read with GetInt32, so its default of 1
-            // is a raw number.
-            oTagZMIR_ConfigData.m_priv_bisKeepAliveEnabled = (ZEBUS_OPTION_STATE)oINIFile.GetInt32(strSectionName, "TCP_KEEP_ALIVE", 1);
+            // Unlike the other option states, this one is read with GetInt32.
+            oTagZMIR_ConfigData.m_priv_bisKeepAliveEnabled = (ZEBUS_OPTION_STATE)oINIFile.GetInt32(strSectionName, "TCP_KEEP_ALIVE", (int)ZEBUS_OPTION_STATE.ENABLE);
             oTagZMIR_ConfigData.m_priv_activityLogtype = oINIFile.GetInt32(strSectionName, "ZEBUS_LOG", -1);
 
             return oTagZMIR_ConfigData;
@@ -189,14 +187,14 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
         public static tagZMIR_ConfigData GetConfigData()
         {
             tagZMIR_ConfigData oTagZMIR_ConfigData;
-            oTagZMIR_ConfigData.m_eCommtype = (COMMTYPE)COMMTYPE.CLIENT;
-            oTagZMIR_ConfigData.m_eCommChanel = (COMMCHNNEL)COMMCHNNEL.TCPCOMM;
-            oTagZMIR_ConfigData.m_eConcurrencyStrategy = (CONCURRENCY_STRATEGY_TYPE)CONCURRENCY_STRATEGY_TYPE.REACTIVE_CONCURRENCY_STRATEGY;
-            oTagZMIR_ConfigData.m_eCreationStrategy = (CREATION_STRATEGY_TYPE)CREATION_STRATEGY_TYPE.CREATION_STRATEGY;
-            oTagZMIR_ConfigData.m_eSchedulingStrategy = (SCHEDULING_STRATEGY_TYPE)SCHEDULING_STRATEGY_TYPE.REACTIVE_SCHEDULING_STRATEGY;
-            oTagZMIR_ConfigData.m_eDgramType = (DGRAM_TYPE)DGRAM_TYPE.MCAST;
-            oTagZMIR_ConfigData.m_eImplementationType = (IMPLEMENTATION_TYPE)IMPLEMENTATION_TYPE.ASYNCH_IMPL;
-            oTagZMIR_ConfigData.m_ePipeType = (PIPE_TYPE)PIPE_TYPE.SPIPE;
+            oTagZMIR_ConfigData.m_eCommtype = COMMTYPE.CLIENT;
+            oTagZMIR_ConfigData.m_eCommChanel = COMMCHNNEL.TCPCOMM;
+            oTagZMIR_ConfigData.m_eConcurrencyStrategy = CONCURRENCY_STRATEGY_TYPE.REACTIVE_CONCURRENCY_STRATEGY;
+            oTagZMIR_ConfigData.m_eCreationStrategy = CREATION_STRATEGY_TYPE.CREATION_STRATEGY;
+            oTagZMIR_ConfigData.m_eSchedulingStrategy = SCHEDULING_STRATEGY_TYPE.REACTIVE_SCHEDULING_STRATEGY;
+            oTagZMIR_ConfigData.m_eDgramType = DGRAM_TYPE.MCAST;
+            oTagZMIR_ConfigData.m_eImplementationType = IMPLEMENTATION_TYPE.ASYNCH_IMPL;
+            oTagZMIR_ConfigData.m_ePipeType = PIPE_TYPE.SPIPE;
             // A port of 0 leaves the choice of port to the native side.
             oTagZMIR_ConfigData.m_iPortNo = 0; // Port Number to be allocated Dynamically;
             oTagZMIR_ConfigData.m_strServerAdd = "localhost";
@@ -237,7 +235,7 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
             oTagZMIR_ConfigData.m_iTCPServerBackLog = 10;
             oTagZMIR_ConfigData.m_iACELocalPort = 15000;//### To be allocated dynamically
             oTagZMIR_ConfigData.m_priv_bisKeepAliveEnabled = ZEBUS_OPTION_STATE.ENABLE;
-            oTagZMIR_ConfigData.m_priv_activityLogtype = (int)-1;
+            oTagZMIR_ConfigData.m_priv_activityLogtype = -1;
 
             return oTagZMIR_ConfigData;
         }
