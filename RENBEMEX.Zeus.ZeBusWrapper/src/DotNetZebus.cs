@@ -1,5 +1,4 @@
 using RENBEMEX.Zeus.Collections;
-using RENBEMEX.Zeus.ZeBusWrapper;
 using System;
 using System.IO;
 using RENBEMEX.Zeus.Utilities;
@@ -110,8 +109,6 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
         {
             string FileLocation = "";
             string strLogPathDir = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            DirectoryInfo dirZEST;
-            Exception ex;
             // A "ZEST" folder under Documents is used first, then an existing "ZTP" folder. "ZEST"
             // is created only when neither exists.
             if (Directory.Exists(Path.Combine(strLogPathDir, "ZEST")) == false)
@@ -120,12 +117,11 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
                 {
                     try
                     {
-                        dirZEST = Directory.CreateDirectory(Path.Combine(strLogPathDir, "ZEST"));
+                        Directory.CreateDirectory(Path.Combine(strLogPathDir, "ZEST"));
                         strLogPathDir = Path.Combine(strLogPathDir, "ZEST");
                     }
-                    catch (Exception _ex)
+                    catch (Exception)
                     {
-                        ex = _ex;
                         FileLocation = "";
                     }
                 }
@@ -152,9 +148,8 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
                     {
                         Directory.CreateDirectory(FileLocation);
                     }
-                    catch (Exception _ex)
+                    catch (Exception)
                     {
-                        ex = _ex;
                         // An empty result puts the log file in the current folder.
                         FileLocation = "";
                     }
@@ -557,8 +552,8 @@ namespace RENBEMEX.Zeus.ZeBusWrapper
     };
 
     /// <summary>
-    /// The field order and types likely need to match the native structure that the connector
-    /// passes on. Reordering them could break that interop.
+    /// The field order and types match the native structure that the connector passes on, so
+    /// reordering them would break that interop.
     /// </summary>
     public struct tagZMIR_ConfigData
         {
